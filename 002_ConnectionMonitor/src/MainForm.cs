@@ -82,6 +82,7 @@ namespace Connection_Monitor
 
 			Globals.objINIFile = new INIFile(false);
 			Globals.objINIFile.Load("");
+			Globals.IotServer = Globals.objINIFile.GetString("Main", "IOT Server", Globals.IotServer);
 
 			// Instatiate the Winlink web server interface
 			Globals.objWL2KInterop = new WinlinkInterop.WinlinkInterop("Connection Monitor");
@@ -129,6 +130,7 @@ namespace Connection_Monitor
 			this.ReDrawRouteDelegate = new ReDrawRoute(ReDrawRouteMethod);
 
 			// Map routines -- set the map provider first to establish the map database directory
+			Globals.strMapProvider = Globals.objINIFile.GetString("Map", "Map provider", "Bing");
 			gmap.MapProvider = GetMapProvider();
 			// Must follow setting MapProvider, which sets the map database directory.
 			GMap.NET.GMaps.Instance.Mode = AccessMode.ServerAndCache;
@@ -172,7 +174,6 @@ namespace Connection_Monitor
 			tmrStartup.Enabled = false;
 			this.Cursor = Cursors.WaitCursor;
 
-			Globals.strMapProvider = Globals.objINIFile.GetString("Map", "Map provider", "Bing");
 			Globals.intPersistence = Globals.objINIFile.GetInteger("Map", "Persistence", Globals.intPersistence);
 			Globals.intMinDistance = Globals.objINIFile.GetInteger("Map", "Min Distance", Globals.intMinDistance);
 			Globals.intConnectionLineWidth = Globals.objINIFile.GetInteger("Map", "Connection Line Width", Globals.intConnectionLineWidth);
