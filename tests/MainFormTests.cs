@@ -32,7 +32,7 @@ namespace Connection_Monitor.Tests
 		{
 			File.Delete(strLogFile);
 			File.WriteAllText(strDirectory + "Connection Monitor.ini", "[Main]\nIOT Server=127.0.0.1\nCallsign=N0CALL\nPassword=" +
-				new Encryption().Encrypt("testpass", "N0CALL") + "\nOur Gridsquare=FN42ai\n[Logging]\nLog connections=True\nConnection log file=" + strLogFile + "\n");
+				new Encryption().Encrypt("testpass", "N0CALL") + "\nOur Gridsquare=FN42ai\n[Map]\nMap provider=Open Street Map\n[Logging]\nLog connections=True\nConnection log file=" + strLogFile + "\n");
 			objClient.MqttMsgPublishReceived += (s, e) => lstVersionReports.Add(Encoding.UTF8.GetString(e.Message));
 			objClient.Connect(Guid.NewGuid().ToString(), "", "");
 			objClient.Subscribe(new string[] { "winlink/programs/version" }, new byte[] { 0 });
@@ -89,7 +89,7 @@ namespace Connection_Monitor.Tests
 		public void LiveReportIsDrawnLoggedReplacedAndExpired()
 		{
 			Start();
-			WaitFor("Waiting for report");
+			Assert.Contains("provider=OpenStreetMapProvider;", WaitFor("Waiting for report"));
 			Publish("CMS-1", "W1AW", "FN31pr", "G4ABC", "IO91wm", DateTime.UtcNow);
 			string strState = WaitFor("routes=1;");
 			Assert.Contains("markers=3;", strState);                 // two ends and our location
@@ -123,8 +123,16 @@ namespace Connection_Monitor.Tests
 			string strLine = ",W1AW,FN31pr,41.729,-72.708,USA,G4ABC,IO91wm,51.521,-0.125,England,5415,052,125,VARA HF,14105.500,CMS,Amateur\n";
 			File.WriteAllText(strLogFile, "Date,Time (UTC)\n" + DateTime.UtcNow.AddMinutes(-5).ToString("yyyy-MM-dd,HH:mm:ss") + strLine +
 				DateTime.UtcNow.AddHours(-3).ToString("yyyy-MM-dd,HH:mm:ss") + strLine.Replace("W1AW", "K1ABC").Replace("IO91wm", "JO62qm"));
+			// No stored password: the log-in dialog opens at start
+			string strIni = File.ReadAllText(strDirectory + "Connection Monitor.ini");
+			File.WriteAllText(strDirectory + "Connection Monitor.ini", strIni.Remove(strIni.IndexOf("Password="), strIni.IndexOf("Our Gridsquare") - strIni.IndexOf("Password=")));
 			Start();
+			WaitFor("login=True");
+			Run("LogIn");
 			WaitFor("routes=1;markers=3;connections=1;status=Successfully connected");
+			INIFile objIni = new INIFile(false);
+			objIni.Load(strDirectory + "Connection Monitor.ini");
+			Assert.Equal("testpass", new Encryption().Decrypt(objIni.GetString("Main", "Password", ""), "N0CALL"));
 
 			Assert.Contains("captions=G4ABC|", Run("Click S_"));
 			Assert.Contains("captions=G4ABC|W1AW|", Run("Click C_"));
@@ -194,6 +202,12 @@ namespace Connection_Monitor.Tests
 					GPoint objPoint = objMap.FromLatLngToLocal(objRoutes.Routes[0].Points[50]);
 					Call(objMain, "gmap_MouseClick", objMap, new MouseEventArgs(MouseButtons.Left, 1, (int)objPoint.X, (int)objPoint.Y, 0));
 				}
+				if (strCommand == "LogIn")
+				{
+					LogIn objLogIn = Application.OpenForms.OfType<LogIn>().First();
+					objLogIn.txtPassword.Text = "testpass";
+					objLogIn.btnOK.PerformClick();
+				}
 				if (strCommand == "ZoomIn")
 					Call(objMain, "mnuZoomIn_Click", null, EventArgs.Empty);
 				if (strCommand == "Outage")
@@ -210,7 +224,7 @@ namespace Connection_Monitor.Tests
 					objMain.RedrawMapDelegate(strCommand == "Live");
 				}
 				strState = "routes=" + objRoutes.Routes.Count + ";markers=" + objMarkers.Markers.Count + ";connections=" + ((List<Connection>)Field(objMain, "lstConnections")).Count +
-					";status=" + ((ToolStripStatusLabel)Field(objMain, "statusConnection")).Text + ";zoom=" + objMap.Zoom + ";captions=" + string.Join("|", lstCaptions) + "|";
+					";status=" + ((ToolStripStatusLabel)Field(objMain, "statusConnection")).Text + ";zoom=" + objMap.Zoom + ";provider=" + objMap.MapProvider.Name + ";login=" + Application.OpenForms.OfType<LogIn>().Any() + ";captions=" + string.Join("|", lstCaptions) + "|";
 			});
 			return strState;
 		}
