@@ -32,7 +32,7 @@ namespace Connection_Monitor.Tests
 		{
 			File.Delete(strLogFile);
 			File.WriteAllText(strDirectory + "Connection Monitor.ini", "[Main]\nIOT Server=127.0.0.1\nCallsign=N0CALL\nPassword=" +
-				new Encryption().Encrypt("testpass", "N0CALL") + "\nOur Gridsquare=FN42ai\n[Map]\nMap provider=Open Street Map\n[Logging]\nLog connections=True\nConnection log file=" + strLogFile + "\n");
+				new Encryption().Encrypt("testpass", "N0CALL") + "\nOur Gridsquare=FN42ai\n[Map]\nMap provider=Open Street Map\nPlay sound=True\n[Logging]\nLog connections=True\nConnection log file=" + strLogFile + "\n");
 			objClient.MqttMsgPublishReceived += (s, e) => lstVersionReports.Add(Encoding.UTF8.GetString(e.Message));
 			objClient.Connect(Guid.NewGuid().ToString(), "", "");
 			objClient.Subscribe(new string[] { "winlink/programs/version" }, new byte[] { 0 });
@@ -93,6 +93,7 @@ namespace Connection_Monitor.Tests
 			Publish("CMS-1", "W1AW", "FN31pr", "G4ABC", "IO91wm", DateTime.UtcNow);
 			string strState = WaitFor("routes=1;");
 			Assert.Contains("markers=3;", strState);                 // two ends and our location
+			Assert.Contains(";sound=True;", strState);               // Connection.wav read at start
 			Assert.Contains("W1AW (USA) --> G4ABC (England)  14105.500 kHz,  VARA HF,  5415 km", strState);
 			Assert.Contains(",W1AW,FN31pr,41.729,-72.708,USA,G4ABC,IO91wm,51.521,-0.125,England,5415,052,125,VARA HF,14105.500,CMS,Amateur", File.ReadAllText(strLogFile));
 
@@ -102,8 +103,7 @@ namespace Connection_Monitor.Tests
 
 			// One older than the persistence window is logged, then leaves the map at once
 			Publish("CMS-3", "VK2XYZ", "QF56od", "JA1XYZ", "PM95vq", DateTime.UtcNow.AddHours(-2));
-			WaitFor("status=VK2XYZ");
-			Assert.Contains("routes=1;markers=3;connections=1;", Run(""));
+			WaitFor("routes=1;markers=3;connections=1;status=VK2XYZ");
 			Assert.Contains("VK2XYZ", File.ReadAllText(strLogFile));
 
 			// After 30 minutes with no connection the broker connection is made again
@@ -224,7 +224,7 @@ namespace Connection_Monitor.Tests
 					objMain.RedrawMapDelegate(strCommand == "Live");
 				}
 				strState = "routes=" + objRoutes.Routes.Count + ";markers=" + objMarkers.Markers.Count + ";connections=" + ((List<Connection>)Field(objMain, "lstConnections")).Count +
-					";status=" + ((ToolStripStatusLabel)Field(objMain, "statusConnection")).Text + ";zoom=" + objMap.Zoom + ";provider=" + objMap.MapProvider.Name + ";login=" + Application.OpenForms.OfType<LogIn>().Any() + ";captions=" + string.Join("|", lstCaptions) + "|";
+					";status=" + ((ToolStripStatusLabel)Field(objMain, "statusConnection")).Text + ";sound=" + (Field(objMain, "bytConnectionSound") != null) + ";zoom=" + objMap.Zoom + ";provider=" + objMap.MapProvider.Name + ";login=" + Application.OpenForms.OfType<LogIn>().Any() + ";captions=" + string.Join("|", lstCaptions) + "|";
 			});
 			return strState;
 		}

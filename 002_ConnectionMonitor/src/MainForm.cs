@@ -1476,10 +1476,11 @@ namespace Connection_Monitor
 		{
 			try
 			{
-				// Play is asynchronous, and this stream is disposed when the block ends.
+				// Play is asynchronous, so Load reads the sound before this stream is disposed when the block ends.
 				using (MemoryStream objStream = new MemoryStream(bytSound))
 				{
 					SoundPlayer objPlayer = new SoundPlayer(objStream);
+					objPlayer.Load();
 					objPlayer.Play();
 				}
 			}
