@@ -56,6 +56,12 @@ namespace Connection_Monitor.Tests
 			objSettings.dtpStartDate.Value = objSettings.dtpStartTime.Value = new DateTime(2026, 12, 2, 9, 0, 0);
 			objSettings.dtpEndDate.Value = objSettings.dtpEndTime.Value = new DateTime(2026, 12, 2, 9, 0, 0);
 			Assert.Equal(new List<string> { "Invalid snapshot times" }, TestSupport.DismissMessageBoxes(objSettings.btnSave.PerformClick));
+
+			objSettings.chkShowSnapshot.Checked = false;
+			objSettings.txtPersistence.Text = "90";
+			objSettings.txtMinDistance.Text = "";
+			Assert.Equal(new List<string> { "Invalid number" }, TestSupport.DismissMessageBoxes(objSettings.btnSave.PerformClick));
+			Assert.Equal(60, Globals.intPersistence);
 			Assert.Equal(DialogResult.None, objSettings.DialogResult);
 			Assert.False(File.Exists(strDirectory + "Connection Monitor.ini"));
 			objSettings.Close();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using Xunit;
 
@@ -13,6 +14,8 @@ namespace Connection_Monitor.Tests
 		public void ReadsTheRecordsInsideTheWindow()
 		{
 			string strFile = TestSupport.NewDirectory() + "Connections.csv";
+			Globals.strExecutionDirectory = TestSupport.strBaseDirectory;
+			Globals.ReadCountryCodes();
 			File.WriteAllLines(strFile, new string[]
 			{
 				"Date,Time (UTC),Client callsign",
@@ -25,10 +28,11 @@ namespace Connection_Monitor.Tests
 				"2026-12-14,10:30:00,K1ZERO" + strFields.Replace("14105.500", "0"),
 				"2026-12-14,11:00:00,K1OLDER" + strFields.Replace("G4ABC", "NNN0TST"),
 				"2026-12-14,12:00:00,K1P2P" + strFields + ",P2P,Amateur",
+				"2026-12-14,11:30:00,K1NOCTRY" + strFields.Replace(",USA,", ",,").Replace(",England,", ",,"),
 			});
 			List<Connection> lstConnections = new ReadConnections().ReadCsvFile(strFile, new DateTime(2026, 12, 14, 10, 0, 0), new DateTime(2026, 12, 14, 12, 0, 0));
 
-			Assert.Equal(new[] { "W1AW", "K1OLDER", "K1P2P" }, lstConnections.ConvertAll(c => c.Client));
+			Assert.Equal(new[] { "W1AW", "K1OLDER", "K1P2P", "K1NOCTRY" }, lstConnections.ConvertAll(c => c.Client));
 			Connection objRO = lstConnections[0];
 			Assert.Equal(new DateTime(2026, 12, 14, 10, 0, 0), objRO.ConnectionTime);
 			Assert.Equal(14105500, objRO.Frequency);
@@ -45,6 +49,25 @@ namespace Connection_Monitor.Tests
 			Assert.Equal(Globals.strSHAREScountry, objOlder.ServerCountry);
 			Assert.True(objOlder.blnSHARES);
 			Assert.True(lstConnections[2].blnP2P);
+
+			// empty country columns are filled from the callsigns
+			Assert.Equal("USA", lstConnections[3].ClientCountry);
+			Assert.Equal("England", lstConnections[3].ServerCountry);
+		}
+
+		[Fact]
+		public void ReadsTheDatesWhateverTheMachinesCulture()
+		{
+			string strFile = TestSupport.NewDirectory() + "Connections.csv";
+			File.WriteAllLines(strFile, new string[] { "Date,Time (UTC)", "2026-12-14,10:00:00,W1AW" + strFields });
+			CultureInfo objCulture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("th-TH");         // Buddhist calendar, 543 years ahead
+			try
+			{
+				List<Connection> lstConnections = new ReadConnections().ReadCsvFile(strFile, new DateTime(2026, 12, 14), DateTime.MaxValue);
+				Assert.Equal(new DateTime(2026, 12, 14, 10, 0, 0), Assert.Single(lstConnections).ConnectionTime);
+			}
+			finally { CultureInfo.CurrentCulture = objCulture; }
 		}
 
 		[Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text;
 using uPLibrary.Networking.M2Mqtt;
 using uPLibrary.Networking.M2Mqtt.Messages;
@@ -49,9 +50,9 @@ namespace Connection_Monitor
 
             try
             {
-                // One QoS entry for every topic is expected, so this fits a single-topic array.
-                client.Subscribe(strTopic, new byte[] {
-                        MqttMsgBase.QOS_LEVEL_AT_MOST_ONCE   });
+                // One QoS entry for every topic.
+                client.Subscribe(strTopic, Enumerable.Repeat(
+                        MqttMsgBase.QOS_LEVEL_AT_MOST_ONCE, strTopic.Length).ToArray());
 
             }
             catch (Exception ex)

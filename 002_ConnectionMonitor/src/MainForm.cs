@@ -415,15 +415,16 @@ namespace Connection_Monitor
 			// Get any new connections from the MQTT thread and add them to the list & map
 			while (true)
 			{
+				Connection objNewConnection;
 				lock (Globals.objQueueLock)
 				{
-					// Drains the whole queue filled by the MQTT thread, holding the queue lock for
-					// each item in turn.
+					// Drains the whole queue filled by the MQTT thread, holding the queue lock only
+					// to take each item, so the MQTT thread can go on queuing while it is added.
 					if (Globals.queConnections.Count == 0)
 						break;
-					Connection objNewConnection = Globals.queConnections.Dequeue();
-					AddConnection(objNewConnection, false);
+					objNewConnection = Globals.queConnections.Dequeue();
 				}
+				AddConnection(objNewConnection, false);
 			}
 
 			// Don't clean up expired connections if we are just showing a snapshot of logged connections

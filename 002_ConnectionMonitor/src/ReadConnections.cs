@@ -61,8 +61,9 @@ namespace Connection_Monitor
             DateTime dttConnectionTime;
 
             // Date and time must match exactly, e.g. "2024-03-01" + "14:05:09"; any other format
-            // drops the record.
-            bool blnValidDate = DateTime.TryParseExact(arrFields[0] + " " + arrFields[1], "yyyy-MM-dd HH:mm:ss", null, 
+            // drops the record. The invariant culture keeps the colon and the calendar whatever the
+            // machine's culture.
+            bool blnValidDate = DateTime.TryParseExact(arrFields[0] + " " + arrFields[1], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture, 
                 System.Globalization.DateTimeStyles.None, out dttConnectionTime);
 
             if (blnValidDate)
@@ -109,9 +110,8 @@ namespace Connection_Monitor
                 }
 
 
-                // The empty-country checks here mean the country lookups below never run.
-                if (objConnectionArchive.Frequency == 0 || objConnectionArchive.Client == "" || objConnectionArchive.Server == ""
-                    || objConnectionArchive.ClientCountry == "" || objConnectionArchive.ServerCountry == "") return null;
+                // An empty country column is filled from the callsign below.
+                if (objConnectionArchive.Frequency == 0 || objConnectionArchive.Client == "" || objConnectionArchive.Server == "") return null;
 
                 if (Globals.objWL2KInterop.IsValidSHARESCallsign(objConnectionArchive.Server))
                     objConnectionArchive.ServerCountry = Globals.strSHAREScountry;

@@ -712,17 +712,22 @@ namespace Connection_Monitor
                     return;
                 }
             }
-            // Convert.ToInt32 throws FormatException on empty or non-numeric text and
-            // OverflowException past Int32 range. Both happen after the validation above and
-            // before any INI write, so Globals may be partly updated and nothing is saved.
-            Globals.intPersistence = Convert.ToInt32(txtPersistence.Text.Trim());
-            Globals.intMinDistance = Convert.ToInt32(txtMinDistance.Text.Trim());
+            // Empty, non-numeric or out-of-range numbers are refused before any Global is changed.
+            Int32 intPersistence, intMinDistance, intConnectionLineWidth;
+            if (!Int32.TryParse(txtPersistence.Text.Trim(), out intPersistence) || !Int32.TryParse(txtMinDistance.Text.Trim(), out intMinDistance)
+                || !Int32.TryParse(txtConnectionLineWidth.Text.Trim(), out intConnectionLineWidth))
+            {
+                MessageBox.Show("The persistence, minimum distance and line width must be whole numbers.", "Invalid number", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
+            Globals.intPersistence = intPersistence;
+            Globals.intMinDistance = intMinDistance;
             Globals.strConnectionLineColor = cmbConnectionLineColor.Text.Trim();
             Globals.strP2PConnectionLineColor = cmbP2PConnectionLineColor.Text.Trim();
             Globals.strROConnectionLineColor = cmbROConnectionLineColor.Text.Trim();
             Globals.strSharesConnectionLineColor = cmbSharesLineColor.Text.Trim();
             Globals.strFlashLineColor = cmbFlashLineColor.Text.Trim();
-            Globals.intConnectionLineWidth = Convert.ToInt32(txtConnectionLineWidth.Text.Trim());
+            Globals.intConnectionLineWidth = intConnectionLineWidth;
             Globals.blnRangeMiles = chkRangeMiles.Checked;
             Globals.blnMarkOurPosition = chkMarkOurPosition.Checked;
             Globals.blnFlashNewConnections = chkFlashNewConnections.Checked;
@@ -840,6 +845,7 @@ namespace Connection_Monitor
             LogIn objLogIn = new LogIn(true);
 
             objLogIn.ShowDialog();
+            objLogIn.Dispose();
             CheckSHAREScontrols();
         }
 
