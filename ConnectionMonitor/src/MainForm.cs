@@ -269,7 +269,7 @@ namespace Connection_Monitor
 			if (!Globals.blnShowSnapshot)
 				ShowMessage("Connecting to " + Globals.IotServer);
 
-			objMQTT = new MQTT(Globals.IotServer, 1883, "Client-user", "YOUR_MQTT_PASSWORD");
+			objMQTT = new MQTT(Globals.IotServer, Globals.IotPort, "Client-user", "YOUR_MQTT_PASSWORD");
 			if (objMQTT.Connect(Globals.IotTopic) == true)
 			{
 				if (!Globals.blnShowSnapshot)
@@ -471,7 +471,7 @@ namespace Connection_Monitor
 						Thread.Sleep(500);
 					}
 
-					objMQTT = new MQTT(Globals.IotServer, 1883, "Client-user", "YOUR_MQTT_PASSWORD");
+					objMQTT = new MQTT(Globals.IotServer, Globals.IotPort, "Client-user", "YOUR_MQTT_PASSWORD");
 					if (objMQTT.Connect(Globals.IotTopic) == true)
 						ShowMessage("Reconnected to server after an outage");
 					else
@@ -553,7 +553,7 @@ namespace Connection_Monitor
 
 			// A connection is SHARES if either end is SHARES or MARS by country or by callsign.
 			if (objConnection.ServerCountry == Globals.strSHAREScountry || objConnection.ClientCountry == Globals.strSHAREScountry ||
-					objConnection.ServerCountry == "USA-MARS" || objConnection.ClientCountry == "USA-MARS" ||
+					objConnection.ServerCountry == Globals.strMARScountry || objConnection.ClientCountry == Globals.strMARScountry ||
 					Globals.objWL2KInterop.IsSHARESorMARScallsign(objConnection.Server) == true || Globals.objWL2KInterop.IsSHARESorMARScallsign(objConnection.Client) == true)
 				objConnection.blnSHARES = true;
 			else
