@@ -55,9 +55,8 @@ namespace Connection_Monitor
                         MqttMsgBase.QOS_LEVEL_AT_MOST_ONCE, strTopic.Length).ToArray());
 
             }
-            catch (Exception ex)
+            catch
             {
-                string s = ex.Message;
                 return false;
             }
             return true;

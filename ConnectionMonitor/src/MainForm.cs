@@ -195,9 +195,8 @@ namespace Connection_Monitor
 			{
 				bytConnectionSound = File.ReadAllBytes(Globals.strExecutionDirectory + "Connection.wav");
 			}
-			catch (Exception ex)
+			catch
 			{
-				string strDummy = ex.Message;
 			}
 
 			// Make sure we have a valid account and password
@@ -860,7 +859,7 @@ namespace Connection_Monitor
 			// Optionally mark our position without the large center marker showing. The
 			// pin tip is the latitude/longitude in the marker list
 			PinColorClass rPin = Globals.GetMarkerPin(strOurMarkerColor);
-			GMapMarker objMarker = (GMapMarker)new GMarkerGoogle(new PointLatLng(objOurPosition.dblLatitude, objOurPosition.dblLongitude), rPin.objSmallPin);
+			GMapMarker objMarker = new GMarkerGoogle(new PointLatLng(objOurPosition.dblLatitude, objOurPosition.dblLongitude), rPin.objSmallPin);
 			objMarker.Tag = strOurTag;
 			objMarker.ToolTipText = MakeOurMarkerDescription();
 			objMarker.ToolTip.Fill = Brushes.Black;

@@ -132,16 +132,14 @@ namespace Connection_Monitor
                     if (objConnectionArchive.ClientCountry == "")
                     objConnectionArchive.ClientCountry = Globals.CallsignToCountry(objConnectionArchive.Client);
 
-                // Mixes the shared SHARES country name with a literal "USA-MARS" instead of
-                // strMARScountry.
-                if ((
+                if (
                     objConnectionArchive.ServerCountry == Globals.strSHAREScountry ||
                       objConnectionArchive.ClientCountry == Globals.strSHAREScountry ||
-                      objConnectionArchive.ServerCountry == "USA-MARS" ||
-                      objConnectionArchive.ClientCountry == "USA-MARS" ||
+                      objConnectionArchive.ServerCountry == Globals.strMARScountry ||
+                      objConnectionArchive.ClientCountry == Globals.strMARScountry ||
 
                       Globals.objWL2KInterop.IsSHARESorMARScallsign(objConnectionArchive.Server) ||
-                      Globals.objWL2KInterop.IsSHARESorMARScallsign(objConnectionArchive.Client)))
+                      Globals.objWL2KInterop.IsSHARESorMARScallsign(objConnectionArchive.Client))
 
 
                     objConnectionArchive.blnSHARES = true;
@@ -159,9 +157,8 @@ namespace Connection_Monitor
 
                 return objConnectionArchive;
             }
-            catch (Exception ex)
+            catch
             {
-                string s = ex.Message;
                 return null;
             }
         }

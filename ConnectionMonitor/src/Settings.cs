@@ -920,7 +920,7 @@ namespace Connection_Monitor
         /// </summary>
         public DateTime CombineDateTime(DateTime dttDate, DateTime dttTime)
         {
-            return Globals.ParseNetworkDate((dttDate.Year.ToString("D4") + dttDate.Month.ToString("D2") + dttDate.Day.ToString("D2") + dttTime.Hour.ToString("D2") + dttTime.Minute.ToString("D2") + dttTime.Second.ToString("D2")));
+            return Globals.ParseNetworkDate(dttDate.Year.ToString("D4") + dttDate.Month.ToString("D2") + dttDate.Day.ToString("D2") + dttTime.Hour.ToString("D2") + dttTime.Minute.ToString("D2") + dttTime.Second.ToString("D2"));
         }
     }
 }
