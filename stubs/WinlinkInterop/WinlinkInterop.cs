@@ -97,8 +97,13 @@ namespace WinlinkInterop
                 Directory.CreateDirectory(strDirectory);
                 foreach (string strFile in Directory.GetFiles(UpdateFolder(blnTest)))
                 {
+                    string strTarget = Path.Combine(strDirectory, Path.GetFileName(strFile));
                     if (!Path.GetFileName(strFile).Equals("version.txt", StringComparison.OrdinalIgnoreCase))
-                        File.Copy(strFile, Path.Combine(strDirectory, Path.GetFileName(strFile)), true);
+                    {
+                        // Removed first, so the copy is a new file and the running program keeps the one it has open.
+                        File.Delete(strTarget);
+                        File.Copy(strFile, strTarget);
+                    }
                 }
                 return "";
             }
